@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace Hello_Mac
+{
+    partial class WordPagesWindowController
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}
