@@ -6,9 +6,6 @@ using System.Xml.Serialization;
 
 namespace Hello_Mac
 {
-    public delegate void SelectedSectionChangedHandler(OneNoteModel selected);
-    public delegate void ReloadingNotebooksHandler();
-
     // view controller of split view controller
     [Register("SplitViewCommandController")]
     public class SplitViewCommandController : NSViewController
