@@ -627,8 +627,9 @@ namespace Hello_Mac
 
         partial void searchPagesTextAction(NSTextFieldCell sender)
         {
-            // Only stores the page filter. Filtering is applied by SearchPages.
+            // Stores the page filter, then applies it.
             _strPageFilter = sender.StringValue;
+            SearchPages();
         }
 
         partial void SearchWordTextAction(NSTextField sender)

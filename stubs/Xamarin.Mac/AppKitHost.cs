@@ -31,7 +31,7 @@ namespace AppKit
             if (Thread.CurrentThread == Thread || Thread == null) { action(); return; }
             Exception error = null;
             using var done = new ManualResetEventSlim();
-            Post(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+            Post(() => { try { action(); } catch (Exception e) when (!(e is TerminateException)) { error = e; } finally { done.Set(); } });
             done.Wait();
             if (error != null) throw new TargetInvocationException(error);
         }
