@@ -150,7 +150,7 @@ namespace HelloMac.Tests
         /// <summary>Clicks the row whose value under the key is the text.</summary>
         public void SelectRow(NSTableView table, string text, string key = "Name") => On(() =>
         {
-            var rows = table.RowObjects.Select(o => o is NSTreeNode n ? n.RepresentedObject : o).ToList();
+            var rows = table.RowObjects.ToList();
             table.SelectRow(rows.FindIndex(o => NSObject.ValueForKeyPath(o, key)?.ToString() == text), false);
         });
 
