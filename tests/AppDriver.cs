@@ -134,8 +134,6 @@ namespace HelloMac.Tests
         });
 
         /// <summary>Types the text in a text field and presses Enter.</summary>
-        public void Type(NSControl field, string text) => On(() => { field.StringValue = text; field.PerformClick(null); });
-
         public void Type(NSCell cell, string text) => On(() => { cell.StringValue = text; cell.PerformClick(null); });
 
         public void TreeLoaded()

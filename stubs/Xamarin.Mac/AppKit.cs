@@ -175,7 +175,6 @@ namespace AppKit
 
     public class NSTableColumn : NSObject
     {
-        public string Identifier { get; set; }
         public string HeaderToolTip { get; set; }
     }
 
