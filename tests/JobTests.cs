@@ -139,6 +139,7 @@ namespace HelloMac.Tests
             Assert.Equal(2, occurrences["pommes"]);
             Assert.Equal(4, occurrences["la"]);
 
+            Assert.Same(app.Outlet<NSTextFieldCell>(content, "_searchWordsText"), app.Outlet<NSTextFieldCell>(content, "_searchWordTextCell"));
             app.Type(app.Outlet<NSTextFieldCell>(content, "_searchWordsText"), "PO");
             Assert.Equal(new[] { "pommes" }, app.Names(words, "Word"));
         }
