@@ -139,8 +139,9 @@ namespace HelloMac.Tests
             Assert.Equal(2, occurrences["pommes"]);
             Assert.Equal(4, occurrences["la"]);
 
-            Assert.Same(app.Outlet<NSTextFieldCell>(content, "_searchWordsText"), app.Outlet<NSTextFieldCell>(content, "_searchWordTextCell"));
-            app.Type(app.Outlet<NSTextFieldCell>(content, "_searchWordsText"), "PO");
+            var filter = app.Outlet<NSTextFieldCell>(content, "_searchWordsText");
+            Assert.Same(filter, app.Outlet<NSTextFieldCell>(content, "_searchWordTextCell"));
+            app.Type(filter, "PO");
             Assert.Equal(new[] { "pommes" }, app.Names(words, "Word"));
         }
 
