@@ -69,6 +69,13 @@ namespace HelloMac.Tests
             string[] parts = token.Split('|');
             Assert.False(Tokenizer.IsValidToken(parts[0] + "|" + (int.Parse(parts[1]) + 1)));
             Assert.False(Tokenizer.IsValidToken(parts[0]));
+            // Made two minutes ago or one minute ahead, in this hour or across it: refused.
+            foreach (var made in new[] { DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow.AddMinutes(1) })
+            {
+                string tokenBase = made.ToString("mmssf");
+                int shift = made.Minute % 10 > 8 ? made.Minute % 10 % 7 : made.Minute % 10;
+                Assert.False(Tokenizer.IsValidToken(tokenBase, (int.Parse(tokenBase) >> shift).ToString()), tokenBase);
+            }
             Assert.Equal("crème brûlée", Tokenizer.DecodeString(Tokenizer.EncodeString("crème brûlée")));
             Assert.Equal("", Tokenizer.DecodeString(Tokenizer.EncodeString("")));
         }

@@ -88,6 +88,7 @@ namespace iJob5Tokenizer
             if (!Int32.TryParse(tokenBase.Substring(0, 2), out minutesFromTokenBase)) return false;
             int secondsFromTokenBase = 0;
             if (!Int32.TryParse(tokenBase.Substring(2, 2), out secondsFromTokenBase)) return false;
+            if (minutesFromTokenBase < 0 || minutesFromTokenBase > 59 || secondsFromTokenBase < 0 || secondsFromTokenBase > 59) return false;
 
             int minutes = minutesFromTokenBase % 10;
             if (minutes > 8)
@@ -97,6 +98,9 @@ namespace iJob5Tokenizer
 
             DateTime dt = DateTime.UtcNow;
             DateTime dtTokenBase = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, minutesFromTokenBase, secondsFromTokenBase);
+            // A token base later than now in this hour was made in the previous hour.
+            if (dtTokenBase > dt)
+                dtTokenBase = dtTokenBase.AddHours(-1);
             double secondsPassed = dt.Subtract(dtTokenBase).TotalSeconds;
             return secondsPassed <= _allowedTimeoutSeconds;
         }
