@@ -142,6 +142,26 @@ namespace HelloMac.Tests
             WaitFor(() => Outlet<NSButton>(command, "_refreshButton").Enabled);
         }
 
+        /// <summary>
+        /// Clicks while the app points at a site that takes requests and answers none until it is let go,
+        /// so the click's load ends, on an error, after the later ones.
+        /// </summary>
+        public Action ClickOnHeldSite(Action click)
+        {
+            var held = new TcpListener(IPAddress.Loopback, 0);
+            held.Start();
+            OneNoteServiceAccess.ServiceBaseUrl = $"http://127.0.0.1:{((IPEndPoint)held.LocalEndpoint).Port}/iCanardJsonSvc.svc";
+            click();
+            WaitFor(() => held.Pending());
+            OneNoteServiceAccess.ServiceBaseUrl = NotesService.Url;
+            return () =>
+            {
+                held.Stop();
+                WaitFor(() => OneNoteServiceAccess.LastServiceStatusMessage.StartsWith("Erreur du service"));
+                Thread.Sleep(300);
+            };
+        }
+
         public string[] Names(NSArrayController controller, string key = "Name") =>
             On(() => controller.ArrangedObjects().Select(o => NSObject.ValueForKeyPath(o, key)?.ToString()).ToArray());
 

@@ -120,6 +120,14 @@ namespace HelloMac.Tests
             Assert.Equal(new[] { "Crème brûlée" }, app.Names(pages));
             app.Type(filter, "");
             Assert.Equal(2, app.Names(pages).Length);
+
+            // A section's load that ends after the next section's leaves the next section's pages.
+            var outline = app.Outlet<NSOutlineView>(app.Controller<SplitViewCommandController>("HelloMac"), "outlineView");
+            var letGo = app.ClickOnHeldSite(() => app.SelectRow(outline, "Soupes"));
+            app.SelectRow(outline, "Desserts");
+            app.WaitFor(() => app.Names(pages).Length == 2);
+            letGo();
+            Assert.Equal(new[] { "Crème brûlée", "Tarte aux pommes" }, app.Names(pages));
         }
 
         [Fact]
@@ -143,6 +151,15 @@ namespace HelloMac.Tests
             Assert.Same(filter, app.Outlet<NSTextFieldCell>(content, "_searchWordTextCell"));
             app.Type(filter, "PO");
             Assert.Equal(new[] { "pommes" }, app.Names(words, "Word"));
+
+            // A page's HTML that comes after the next page's leaves the next page's details.
+            var table = app.Outlet<NSTableView>(content, "_pageListTable");
+            var letGo = app.ClickOnHeldSite(() => app.SelectRow(table, "Crème brûlée"));
+            app.SelectRow(table, "Tarte aux pommes");
+            app.WaitFor(() => app.Outlet<NSImageView>(content, "_imageLoadingDetails").Hidden);
+            letGo();
+            Assert.StartsWith("Éplucher les pommes", app.On(() => app.Outlet<NSTextView>(content, "_plainTextView").Value));
+            Assert.Contains("<h1>Tarte aux pommes</h1>", app.On(() => app.Outlet<WKWebView>(content, "_htmlContentView").HtmlString));
         }
 
         [Fact]

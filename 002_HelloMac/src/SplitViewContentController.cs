@@ -38,8 +38,8 @@ namespace Hello_Mac
             _wordModelArray = new OneWordModelArray();
 
             _plainTextView.Value = "";
-            // An empty base URL gives the minimal HTML no base for resolving relative links.
-            _htmlContentView.LoadHtmlString(_emptyHtml, new NSUrl(""));
+            // No base URL: the minimal HTML has no relative links to resolve.
+            _htmlContentView.LoadHtmlString(_emptyHtml, null);
             _tabWords.Label = "Mots du papier";
 
             DidChangeValue(__PageListArray);
@@ -53,6 +53,7 @@ namespace Hello_Mac
         protected OneNoteModel _selectedSection = null;
         protected OneNoteModel _selectedPage = null;
         protected OneWordModel _selectedWord = null;
+        protected string _loadingSectionDbId = null;
         protected NSCoder _fontCoder = new NSCoder();
         protected string _strPageFilter = "";
         protected string _strWordFilter = "";
@@ -93,7 +94,7 @@ namespace Hello_Mac
                 return;
             }
             var str = await GetPageHtmlString(_selectedPage);
-            _htmlContentView.LoadHtmlString(str, new NSUrl(""));
+            _htmlContentView.LoadHtmlString(str, null);
         }
 
         /// <summary>
@@ -323,11 +324,13 @@ namespace Hello_Mac
 
         /// <summary>
         /// Clears the views, then loads the section's pages on a worker thread. The table stays
-        /// disabled until the load ends, so no selection is made against the old, cleared list.
+        /// disabled until the load ends, so no selection is made against the old, cleared list. A load
+        /// that ends after another section was asked for is dropped.
         /// </summary>
         private async void RebuildPageList(string sectionDbId)
         {
             var cancelSrc = new CancellationTokenSource();
+            _loadingSectionDbId = sectionDbId;
             // prevent user activity
             _pageListTable.Enabled = false;
             _imageLoadingPageList.Hidden = false;
@@ -335,9 +338,14 @@ namespace Hello_Mac
 
             // The await resumes on the UI thread, so SetDataSource and the outlet changes below
             // run there.
-            _pageList = await Task.Run(() => {
+            var pageList = await Task.Run(() => {
                 return OneNoteServiceAccess.LoadSectionPages(sectionDbId, default(NSIndexSet), cancelSrc.Token);
             });
+            if (_loadingSectionDbId != sectionDbId)
+            {
+                return;
+            }
+            _pageList = pageList;
             SetDataSource(_pageList);
             _imageLoadingPageList.Hidden = true;
             // allow user activity again
@@ -434,7 +442,7 @@ namespace Hello_Mac
         /// <summary>
         /// Reacts only when a page is selected and it differs from the last one. The selected page
         /// is recorded before the await, so a repeated notification for it during loading returns
-        /// at once.
+        /// at once, and a page selected during loading shows its own details instead.
         /// </summary>
         private async void _pageListTable_SelectionDidChange(object sender, EventArgs e)
         {
@@ -458,9 +466,13 @@ namespace Hello_Mac
             var comment = _selectedPage.Comment ?? "";
 
             var htmlString = await GetPageHtmlString(_selectedPage);
+            if (_selectedPage != selectedPage)
+            {
+                return;
+            }
             _plainTextView.Value = plainText;
             _textPageComment.Value = comment;
-            _htmlContentView.LoadHtmlString(htmlString, new NSUrl(""));
+            _htmlContentView.LoadHtmlString(htmlString, null);
 
             // Words are loaded only after the HTML, so the word tab matches the page now shown.
             SetPageWords(_selectedPage);

@@ -110,9 +110,8 @@ namespace Hello_Mac
             _pageModelArray = new OneNotePageArray ();
             _wordModelArray = new OneWordModelArray ();
             _plainTextView.Value = "";
-            // An empty URL is passed as the base address because the placeholder needs no relative
-            // links.
-            _htmlContentView.LoadHtmlString (_emptyHtml, new NSUrl (""));
+            // No base address is passed because the placeholder needs no relative links.
+            _htmlContentView.LoadHtmlString (_emptyHtml, null);
             _tabWords.Label = "Mots du papier";
 
             DidChangeValue (__PageListArray);
@@ -385,9 +384,14 @@ namespace Hello_Mac
             var     plainText = _selectedPage.PlainTextContent ?? "";
             var     comment = _selectedPage.Comment ?? "";
             var     html = await GetPageHtmlString (_selectedPage);
+            // A page selected during loading shows its own details instead.
+            if (_selectedPage != currentlySelected)
+            {
+                return;
+            }
             _plainTextView.Value = plainText;
             _textPageComment.Value = comment;
-            _htmlContentView.LoadHtmlString (html, new NSUrl (""));
+            _htmlContentView.LoadHtmlString (html, null);
             SetPageWords (_selectedPage);
             _imageLoadingDetails.Hidden = true;
         }

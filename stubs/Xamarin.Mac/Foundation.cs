@@ -83,7 +83,12 @@ namespace Foundation
 
     public class NSUrl : NSObject
     {
-        public NSUrl(string url) { AbsoluteString = url; }
+        /// <summary>As in Foundation, an empty string makes no URL, and the constructor throws.</summary>
+        public NSUrl(string url)
+        {
+            if (url == "") throw new Exception("NSUrl: an empty string is no URL");
+            AbsoluteString = url;
+        }
         public string AbsoluteString { get; }
     }
 
