@@ -22,6 +22,21 @@ namespace HelloMac.Tests
             var page = pages[0].MacObject;
             Assert.Equal(("p9", "Neuf", 3, OneNoteItemType.pageItem), (page.DbId, page.Name, page.DisplayOrder, page.ItemType));
             Assert.Null(page.Author);
+            Assert.Null(new iOneWord(null).MacObject);
+        }
+
+        [Fact]
+        public void ListsMadeForAParent_PointTheItemsAddedLaterAtIt()
+        {
+            var section = new iOneNoteSection();
+            var pages = new iOneNotePageList(section);
+            pages.Add(new iOneNotePage());
+            Assert.Same(section.MacObject, pages[0].MacObject.ParentItem);
+
+            var book = new iOneNoteBook();
+            var sections = new iOneSectionList(book);
+            sections.Add(section);
+            Assert.Same(book.MacObject, section.MacObject.ParentItem);
         }
 
         [Fact]

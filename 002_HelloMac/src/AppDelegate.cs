@@ -161,9 +161,11 @@ namespace Hello_Mac
                 if (value == null) 
                 { 
                     _selectedIndexes.Clear (); 
+                    this.DidChangeValue(__SelectedIndexes);
                     return; 
                 }
                 _selectedIndexes = value;
+                this.DidChangeValue(__SelectedIndexes);
             }
         }
 

@@ -228,6 +228,7 @@ namespace Hello_Mac
                 WillChangeValue(__PageWordsArray);
                 _pageModelArray.PageArray = value;
                 DidChangeValue(__PageListArray);
+                DidChangeValue(__PageWordsArray);
             }
         }
 

@@ -72,7 +72,7 @@ namespace Hello_Mac
 
 		protected override void RaisePropertyChanged ([CallerMemberName] string propertyName = "")
 		{
-			_macObject.DidChangeValue (propertyName);
+			_macObject?.DidChangeValue (propertyName);
 		}
 
 		#endregion

@@ -10,10 +10,12 @@ namespace Hello_Mac
         {
         }
 
+        private iOneNoteSection _parentSection;
+
         public iOneNotePageList(iOneNoteSection parentSection)
         {
-            // Only pages already in the list at construction are linked; pages added afterwards
-            // are not pointed at this section.
+            // The list is still empty here: pages are pointed at this section as Add takes them.
+            _parentSection = parentSection;
             UpdateParentSection (parentSection);
         }
 
@@ -33,6 +35,14 @@ namespace Hello_Mac
                 if (eachObject.MacObject != null) {
                     eachObject.MacObject.ParentItem = parentSection.MacObject;
                 }
+            }
+        }
+
+        public override void Add (iOneNotePage item)
+        {
+            base.Add (item);
+            if (_parentSection != null && item?.MacObject != null) {
+                item.MacObject.ParentItem = _parentSection.MacObject;
             }
         }
         #endregion

@@ -10,10 +10,12 @@ namespace Hello_Mac
         {
         }
 
+        private iOneNoteBook _parentBook;
+
         public iOneSectionList (iOneNoteBook parentBook)
         {
-            // Only items already in the list when this runs get linked; items added later keep
-            // whatever ParentItem they had.
+            // The list is still empty here: items are linked to this book as Add takes them.
+            _parentBook = parentBook;
             UpdateParentBook (parentBook);
         }
 
@@ -32,6 +34,14 @@ namespace Hello_Mac
                 if (eachObject.MacObject != null) {
                     eachObject.MacObject.ParentItem = parentBook.MacObject;
                 }
+            }
+        }
+
+        public override void Add (iOneNoteSection item)
+        {
+            base.Add (item);
+            if (_parentBook != null && item?.MacObject != null) {
+                item.MacObject.ParentItem = _parentBook.MacObject;
             }
         }
         #endregion
