@@ -288,7 +288,7 @@ namespace Hello_Mac
             // clicks leave expansion to the user.
             if (_treeViewFirstExpand == false)
             {
-                outlineView.ExpandItem(_home, true);
+                outlineView.ExpandItem(outlineView.ItemAtRow(0), true);
                 _treeViewFirstExpand = true;
             }
 

@@ -173,7 +173,7 @@ namespace Hello_Mac
                     InstantiateControllerWithIdentifier("WordPagesWindow") as NSWindowController;
             if (controller == null)
             {
-                NSAlert alert = new NSAlert() { MessageText = $"Désolé! échec de créer la fenêtre\nmot = '{_selectedWord.Word}'" };
+                NSAlert alert = new NSAlert() { MessageText = $"Désolé! échec de créer la fenêtre\nmot = '{_selectedWord?.Word}'" };
                 alert.RunModal();
                 return null;
             }
@@ -399,13 +399,17 @@ namespace Hello_Mac
         {
             base.ViewDidLayout();
 
-            // Handlers are attached here because the tables must be loaded first.
+            // Handlers are attached here because the tables must be loaded first; each layout pass
+            // detaches them first, so they are attached once.
+            _pageListTable.SelectionDidChange -= _pageListTable_SelectionDidChange;
             _pageListTable.SelectionDidChange += _pageListTable_SelectionDidChange;
 
+            _wordsTableView.SelectionDidChange -= _wordsTableView_SelectionDidChange;
             _wordsTableView.SelectionDidChange += _wordsTableView_SelectionDidChange; ;
 
             _labelServiceAddress.Cell.Title = OneNoteServiceAccess.ServiceBaseUrl;
 
+            OneNoteServiceAccess.StatusMessageChanged -= OneNoteServiceAccess_StatusMessageChanged;
             OneNoteServiceAccess.StatusMessageChanged += OneNoteServiceAccess_StatusMessageChanged;
 
             _statusTextView.TextColor = NSColor.Blue;
