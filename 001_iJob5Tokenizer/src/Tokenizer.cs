@@ -27,8 +27,7 @@ namespace iJob5Tokenizer
 
         public static string MakeTokenSingleString()
         {
-            iJob5Token t = new iJob5Token();
-            return t.TokenSingleString;
+            return (new iJob5Token()).TokenSingleString;
         }
 
         public static string TokenBase

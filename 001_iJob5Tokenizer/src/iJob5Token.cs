@@ -14,7 +14,7 @@ namespace iJob5Tokenizer
         #region CTOR
         public iJob5Token()
         {
-            init_intsnace();
+            init_instance();
         }
 
         internal static string TokenBase5(DateTime date)
@@ -22,7 +22,7 @@ namespace iJob5Tokenizer
             return date.ToString("mmssf");
         }
 
-        private void init_intsnace()
+        private void init_instance()
         {
             DateTime dt = DateTime.UtcNow;
             _tokenBase = TokenBase5(dt);
@@ -72,8 +72,7 @@ namespace iJob5Tokenizer
             if (String.IsNullOrEmpty(tokenSingleString) || tokenSingleString.Length < 7 || tokenSingleString.IndexOf(_tokenSeparator) < 0) return false;
             string[] aTokens = tokenSingleString.Split(new string[] { _tokenSeparator }, StringSplitOptions.RemoveEmptyEntries);
             if (aTokens == null || aTokens.Length != 2) return false;
-            bool bRetvalue = IsValidToken(aTokens[0], aTokens[1]);
-            return bRetvalue;
+            return IsValidToken(aTokens[0], aTokens[1]);
         }
 
         public static bool IsValidToken(string tokenBase, string token)
@@ -90,11 +89,10 @@ namespace iJob5Tokenizer
             if (!Int32.TryParse(tokenBase.Substring(2, 2), out secondsFromTokenBase)) return false;
             if (minutesFromTokenBase < 0 || minutesFromTokenBase > 59 || secondsFromTokenBase < 0 || secondsFromTokenBase > 59) return false;
 
-            int minutes = minutesFromTokenBase % 10;
-            if (minutes > 8)
-                minutes %= 7;
-            int temp = parsedTokenBase >> minutes;
-            if (temp != parsedToken) return false;
+            int shift = minutesFromTokenBase % 10;
+            if (shift > 8)
+                shift %= 7;
+            if ((parsedTokenBase >> shift) != parsedToken) return false;
 
             DateTime dt = DateTime.UtcNow;
             DateTime dtTokenBase = new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, minutesFromTokenBase, secondsFromTokenBase);
