@@ -51,7 +51,7 @@ namespace Hello_Mac
 
                 if (firstWindow != null)
                 {
-                    ((NSObject)firstWindow).AwakeFromNib();
+                    firstWindow.AwakeFromNib();
                     firstWindow.ShowWindow(null);
                     return true;
                 }
@@ -701,7 +701,7 @@ namespace Hello_Mac
         {
             get
             {
-                return _itemType == OneNoteItemType.homeItem ? true : false;
+                return _itemType == OneNoteItemType.homeItem;
             }
         }
 

@@ -260,7 +260,7 @@ namespace Hello_Mac
             {
                 // The service call runs on a pool thread so the window keeps responding during the
                 // request.
-                _pageList = await Task<iOneNotePageList>.Run(() =>
+                _pageList = await Task.Run(() =>
                     {
                         return OneNoteServiceAccess.LoadPhrasePages(phraseToSearch, exactPhrase, cancelSrc.Token);
                     });
@@ -301,7 +301,7 @@ namespace Hello_Mac
             }
             else
             {
-                _pageList = await Task<iOneNotePageList>.Run(() =>
+                _pageList = await Task.Run(() =>
                     {
                         return OneNoteServiceAccess.LoadWordPages(wordToSearch, wholeWord, cancelSrc.Token);
                     });
@@ -453,7 +453,7 @@ namespace Hello_Mac
                 return result;
             }
 
-            result = await Task<string>.Run (() =>
+            result = await Task.Run (() =>
                 {
                     // No token is passed, so this request cannot be cancelled once it has started.
                     return OneNoteServiceAccess.GetPageHtmlString (selectedPage.DbId, CancellationToken.None);

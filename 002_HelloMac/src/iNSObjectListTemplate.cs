@@ -45,7 +45,7 @@ namespace Hello_Mac
 			get {
 				// Matches by reference on the wrapped NSObject; gives the default of T when no
 				// item wraps it.
-				return this.FirstOrDefault (i => (i as iNSRootObject<O>).MacObject == macObject);
+				return this.FirstOrDefault (i => i.MacObject == macObject);
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace Hello_Mac
 			T t;
 			foreach (PropertyBag b in itemBags) {
 				t = new T ();
-				(t as iNSRootObject<O>).AssignPropertyBag (b);
+				t.AssignPropertyBag (b);
 				Add (t);
 			}
 			// Returns the total count after loading, which here equals the number of bags loaded.

@@ -434,7 +434,7 @@ namespace dorsato.root
                 // Null empties the existing bag in place, so this setter never stores null.
                 if (value == null)
                 {
-                    ((XObjectListNotifier<ObjProperty>)_attributeBag).Clear();
+                    _attributeBag.Clear();
                 }
                 else
                 {
