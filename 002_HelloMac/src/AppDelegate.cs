@@ -20,8 +20,6 @@ namespace Hello_Mac
         {
             MacUserDefaults macDefaults = MacUserDefaults.Instance;
 
-            NSUserDefaults defaults = macDefaults.UserDefaults;
-
             // Read and discarded only so its getter runs at launch.
             _ = DataSiteInfo.SiteNameUrlModelArray;
 
@@ -180,9 +178,7 @@ namespace Hello_Mac
                     return null;
                 }
 
-                OneNoteModel model = _pageArray.GetItem<OneNoteModel>(_selectedIndexes.FirstIndex);
-
-                return model;
+                return _pageArray.GetItem<OneNoteModel>(_selectedIndexes.FirstIndex);
             }
         }
 
@@ -196,8 +192,7 @@ namespace Hello_Mac
                 return null;
             }
             
-            OneNoteModel model = _pageArray.GetItem<OneNoteModel>((nuint)index);
-            return model;
+            return _pageArray.GetItem<OneNoteModel>((nuint)index);
         }
 
         [Export("DisplayOrderSortDescriptor")]

@@ -35,27 +35,24 @@ namespace Hello_Mac
 				// Null when the current service URL matches no listed site; URLs are compared as
 				// exact strings.
 				iNameUrl siteNameUrl = _siteList.FirstOrDefault (i => i.MacObject.SiteUrl == OneNoteServiceAccess.ServiceBaseUrl);
-				string name = siteNameUrl?.MacObject?.SiteName;
-				return name;
+				return siteNameUrl?.MacObject?.SiteName;
 			}
 		}
 
 		public static nint SelectedSiteIndex {
 			get{ 
-				var ilist = _siteList;
-				iNameUrl siteNameUrl = ilist.FirstOrDefault (i => i.MacObject.SiteUrl == OneNoteServiceAccess.ServiceBaseUrl);
+				iNameUrl siteNameUrl = _siteList.FirstOrDefault (i => i.MacObject.SiteUrl == OneNoteServiceAccess.ServiceBaseUrl);
 				// Gives -1 when the current URL is not in the list.
-				return ilist.IndexOf (siteNameUrl);
+				return _siteList.IndexOf (siteNameUrl);
 			}
 			internal set {
-				var ilist = _siteList;
 				// Indexes outside 0..Count-1 are ignored silently, leaving the current site
 				// unchanged.
-				if (value < 0 || value > ilist.Count - 1) {
+				if (value < 0 || value > _siteList.Count - 1) {
 					return;
 				}
 
-				iNameUrl iSiteNameUrl = ilist [(int)value];
+				iNameUrl iSiteNameUrl = _siteList [(int)value];
 				if (iSiteNameUrl != null) {
 					OneNoteServiceAccess.ServiceBaseUrl = iSiteNameUrl.MacObject.SiteUrl;
 				}
@@ -64,18 +61,16 @@ namespace Hello_Mac
 
 		public static nint DefaultSiteIndex {
 			get{ 
-				var ilist = _siteList;
-				iNameUrl siteNameUrl = ilist.FirstOrDefault (i => i.MacObject.SiteUrl == OneNoteServiceAccess.DefaultSiteUrl);
+				iNameUrl siteNameUrl = _siteList.FirstOrDefault (i => i.MacObject.SiteUrl == OneNoteServiceAccess.DefaultSiteUrl);
 				// Falls back to 0, the first site, when the stored default URL is not listed.
-				return siteNameUrl == null ? 0 : ilist.IndexOf (siteNameUrl);
+				return siteNameUrl == null ? 0 : _siteList.IndexOf (siteNameUrl);
 			}
 			internal set {
-				var ilist = _siteList;
-				if (value < 0 || value > ilist.Count - 1) {
+				if (value < 0 || value > _siteList.Count - 1) {
 					return;
 				}
 
-				iNameUrl iSiteNameUrl = ilist [(int)value];
+				iNameUrl iSiteNameUrl = _siteList [(int)value];
 				if (iSiteNameUrl != null) {
 					OneNoteServiceAccess.DefaultSiteUrl = iSiteNameUrl.MacObject.SiteUrl;
 					// Also stored in the user defaults so the default survives a restart.

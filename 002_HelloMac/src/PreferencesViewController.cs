@@ -190,8 +190,7 @@ namespace Hello_Mac
             Hello_Mac.OneNoteServiceAccess.ServiceBaseUrl = stringUrl;
             DidChangeValue(__SiteListArray);
             // Instance may be null, and the site list refresh is then skipped.
-            var siteListCtrl = SplitViewCommandController.Instance;
-            siteListCtrl?.RefreshSiteList();
+            SplitViewCommandController.Instance?.RefreshSiteList();
             // Closes the preferences window only after a site has been added successfully.
             this.View.Window.Close();    
         }

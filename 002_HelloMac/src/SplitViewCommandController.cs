@@ -300,10 +300,6 @@ namespace Hello_Mac
             _selectedSection = selected;
             // Listeners receive null when the selection is cleared or lands on an error item.
             if (SelectedSectionChanged != null) SelectedSectionChanged(_selectedSection);
-
-            string leafId = null;
-            if ((_selectedSection != null) && (_selectedSection.IsLeafItem))
-                leafId = _selectedSection.DbId;
         }
     }
 }

@@ -434,7 +434,6 @@ namespace Hello_Mac
 
         private void _wordsTableView_SelectionDidChange(object sender, EventArgs e)
         {
-            var prevword = _selectedWord;
             var word = GetSelectedWord();
             if (word is null)
             {
@@ -543,15 +542,13 @@ namespace Hello_Mac
         /// </summary>
         private async Task<string> GetPageHtmlString(OneNoteModel selectedPage)
         {
-            string retVal = _emptyHtml;
             if (selectedPage is null)
             {
-                return retVal;
+                return _emptyHtml;
             }
-            retVal = await Task.Run(() => {
+            return await Task.Run(() => {
                 return OneNoteServiceAccess.GetPageHtmlString(selectedPage.DbId, CancellationToken.None);
             });
-            return retVal;
         }
 
         /// <summary>
@@ -589,12 +586,11 @@ namespace Hello_Mac
 
         partial void _buttonOpenWordPagesAction(NSButton sender)
         {
-           var controller1 = WordPagesWindowController.Instance;
-            if ( !(controller1 is null) )
+           var existingController = WordPagesWindowController.Instance;
+            if ( !(existingController is null) )
             {
-                var vc = controller1.ContentViewController;
-                controller1.ShowWindow(this);
-                controller1.Window.MakeKeyAndOrderFront(this);
+                existingController.ShowWindow(this);
+                existingController.Window.MakeKeyAndOrderFront(this);
                 return;
             }
 
@@ -620,15 +616,15 @@ namespace Hello_Mac
 
             WordPagesViewController.WordToSearch = _selectedWord.Word;
             WordPagesViewController.SearchWholeWord = true;
-            var controller1 = WordPagesWindowController.Instance;
-            if ( ! (controller1 is null) )
+            var existingController = WordPagesWindowController.Instance;
+            if ( ! (existingController is null) )
             {
                 // A window that is already open has done its first search, so it is asked to
                 // search again for the new word.
-                var vc = controller1.ContentViewController as WordPagesViewController;
+                var vc = existingController.ContentViewController as WordPagesViewController;
                 vc?.AutoSearch();
-                controller1.ShowWindow(this);
-                controller1.Window.MakeKeyAndOrderFront(this);
+                existingController.ShowWindow(this);
+                existingController.Window.MakeKeyAndOrderFront(this);
                 return;
             }
 

@@ -361,7 +361,6 @@ namespace Hello_Mac
 
         void _wordsTableView_SelectionDidChange (object sender, EventArgs e)
         {
-            var     previouslySelected = _selectedWord;
             var     currentlySelected = GetSelectedWord ();
 
             if (currentlySelected != null)
@@ -446,20 +445,16 @@ namespace Hello_Mac
 
         async Task<string> GetPageHtmlString (OneNoteModel selectedPage)
         {
-            string     result = _emptyHtml;
-
             if (selectedPage == null)
             {
-                return result;
+                return _emptyHtml;
             }
 
-            result = await Task.Run (() =>
+            return await Task.Run (() =>
                 {
                     // No token is passed, so this request cannot be cancelled once it has started.
                     return OneNoteServiceAccess.GetPageHtmlString (selectedPage.DbId, CancellationToken.None);
                 });
-
-            return result;
         }
 
         OneWordModel GetSelectedWord()

@@ -275,8 +275,7 @@ namespace dorsato.root
                 return false;
             }
 
-            var comPpbb = dorsato.ToolBox.PropertyBagContainer.ParseObject(item);
-            PropertyBag protoBag = comPpbb?.Bag;
+            PropertyBag protoBag = dorsato.ToolBox.PropertyBagContainer.ParseObject(item)?.Bag;
 
             if (protoBag == null)
             {
