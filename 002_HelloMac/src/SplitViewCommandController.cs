@@ -136,7 +136,7 @@ namespace Hello_Mac
             // The home node is added before the load so the loader can attach notebooks under it;
             // the array therefore never holds fewer than one item, even when loading yields
             // nothing.
-            _home = new OneNoteModel("Notebooks", OneNoteItemType.homeItem);
+            _home = new OneNoteModel(OneNoteModel._homeTitle, OneNoteItemType.homeItem);
             _home.IsExpanded = true;
             _oneNoteItems.Add(_home);
 
