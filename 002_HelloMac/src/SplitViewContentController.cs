@@ -318,7 +318,7 @@ namespace Hello_Mac
             }
         }
 
-        private void NoteBooksOutlineDelegete_SelectedSectionChanged(string selectedSectionDbId)
+        private void NoteBooksOutlineDelegate_SelectedSectionChanged(string selectedSectionDbId)
         {
             RebuildPageList(selectedSectionDbId);
         }

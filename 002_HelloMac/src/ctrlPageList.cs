@@ -29,7 +29,7 @@ namespace Hello_Mac
         /// Ignores any selection that is not a OneNoteModel. Assigning DbId runs the whole page
         /// load through the SectionDbId setter.
         /// </summary>
-        void NoteBooksOutlineDelegete_SelectedSectionChanged(NSObject selectedSection)
+        void NoteBooksOutlineDelegate_SelectedSectionChanged(NSObject selectedSection)
         {
             var selectedOneNoteModelSection = selectedSection as OneNoteModel;
             if (selectedOneNoteModelSection == null)
